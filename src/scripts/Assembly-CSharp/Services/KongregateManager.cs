@@ -1,0 +1,10 @@
+using UnityEngine;
+using Puzzles;
+using Utilities;
+
+namespace Services
+{
+	public class KongregateManager : MonoBehaviour
+	{
+	}
+}
