@@ -72,7 +72,7 @@ public class PuzzleRawInputHandler : MonoBehaviour
 		this.ActivePointerWorldCoords = null;
 		this.ActivePointerIsTouch = null;
 
-		if( !this.puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == Screen.None )
+		if( !this.puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == ScreenStack.ScreenType.GAME )
 		{
 			if( Input.touchSupported )
 			{

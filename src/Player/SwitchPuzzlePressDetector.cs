@@ -54,7 +54,7 @@ public class SwitchPuzzlePressDetector : MonoBehaviour
 		// we're currently viewing a UI screen,
 		// the puzzle is not complete,
 		// or too little time has passed since the puzzle completed
-		if( !this.hasPressedSinceLastReset && !this.puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == Screen.None && this.lastPuzzleCompleteTime != null && Time.time - this.lastPuzzleCompleteTime.Value > this.ignorePressDurationAfterCompletion )
+		if( !this.hasPressedSinceLastReset && !this.puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == ScreenStack.ScreenType.GAME && this.lastPuzzleCompleteTime != null && Time.time - this.lastPuzzleCompleteTime.Value > this.ignorePressDurationAfterCompletion )
 		{
 			if( Input.touchSupported )
 			{

@@ -79,7 +79,7 @@ namespace Player
             ColorConfiguration colorConfig = puzzleLoader.ColorConfig;
 
             if (puzzle != null && colorConfig != null && solutionManager.GetCompletionPercentage(false) < 100
-                && !puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == ScreenType.PUZZLE)
+                && !puzzleSwitcher.IsFadingOutToNewPuzzle && ScreenStack.TopScreen == ScreenStack.ScreenType.GAME)
             {
                 Coords? selectedCell = solutionManager.SelectedCell;
                 IndicateCellIfConnectedToRoot(previouslyIndicatedCell, selectedCell, PressIndicatorWidth, colorConfig.PressedCellColor);

@@ -132,7 +132,7 @@ namespace Player
             // Make the parent object's rotation opposite of the tilt in order to ensure the indicator appears flat to the player.
             indicatorParent.localRotation = Quaternion.Euler(0f, 0f, ScreenManager.DeviceTiltAsAngle);
 
-            if (ScreenStack.TopScreen != ScreenStack.GenericScreenType.NoMenu && fadeInPercentage > 0f)
+            if (ScreenStack.TopScreen != ScreenStack.ScreenType.GAME && fadeInPercentage > 0f)
             {
                 FadeSizeAndColor(false, true);
             }
@@ -262,7 +262,7 @@ namespace Player
         /// </summary>
         private bool ShouldPresentIndicator()
         {
-            return (!detectedInputSinceMoveStart && ScreenStack.TopScreen == ScreenStack.GenericScreenType.NoMenu && solutionManager.GetCompletionPercentage(false) < 100);
+            return (!detectedInputSinceMoveStart && ScreenStack.TopScreen == ScreenStack.ScreenType.GAME && solutionManager.GetCompletionPercentage(false) < 100);
         }
 
         /// <summary>

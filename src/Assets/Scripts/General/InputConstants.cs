@@ -6,5 +6,13 @@ namespace General
         //string for name of cancel input button
         //should be unbound during the game world
         public const string CancelButton = "Cancel";
+
+        //mouse button indices as used by Input.GetMouseButton
+        public enum MouseButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2
+        }
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Puzzles;
 using Utilities;
-using Input;
 using Storage;
 
 namespace Puzzles

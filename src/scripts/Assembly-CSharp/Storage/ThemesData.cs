@@ -138,7 +138,7 @@ public sealed class ThemesData
 		{
 			LoadBuiltInConfigs(builtInColorConfigs);
 			
-			data = StorageUtilities.LoadFromFile<ThemesData>(dataFileName); // assigns the loaded data to 'data' variable!
+			data = StorageUtilities.LoadFromFile<ThemesData>(dataFileName, useDecipher: false); // assigns the loaded data to 'data' variable!
 			SanitizeValues();
 			hasLoaded = true;
 		}
@@ -147,7 +147,7 @@ public sealed class ThemesData
 	public static void SaveToStorage()
 	{
 		if (hasLoaded)
-			StorageUtilities.SaveToFileIfDirty(data, dataFileName, ref isDirty, writeLog: false, allowBackup: true);
+			StorageUtilities.SaveToFileIfDirty(data, dataFileName, ref isDirty, useCipher: false, prettyPrint: true);
 	}
 	
 	private static void LoadBuiltInConfigs(ColorConfiguration[] builtInColorConfigs)

@@ -156,7 +156,7 @@ namespace Storage
             if (playManager.CurrentPuzzle != null && playManager.CurrentPuzzleIndex != -1)
             {
                 //Store the current progress and the highest player's progress as well.
-                if (solutionManager.GetCompletionPercentage(immediatelyVisible: false) < 100)
+                if (solutionManager.GetCompletionPercentage(includePotentialPipes: false) < 100)
                 {
                     LocalData.PuzzleToPlayOnLaunch = playManager.CurrentPuzzleIndex;
                     LocalData.SetPuzzleToPlayAsString(playManager.CurrentPuzzle.ToString());

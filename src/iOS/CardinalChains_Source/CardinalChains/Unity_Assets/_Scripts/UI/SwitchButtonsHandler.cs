@@ -93,7 +93,7 @@ namespace UI
         {
 			if (counterChanged || switchPressTime >= globalAudioSource.PressDurationToLoopCounterSound)
             {
-				globalAudioSource.PlayLevelCounterSound(playLoopableSound: true);
+				globalAudioSource.PlayLevelCounterSound(respectMinTimeBetweenConsecutiveSounds: true);
 			}
 		}
 

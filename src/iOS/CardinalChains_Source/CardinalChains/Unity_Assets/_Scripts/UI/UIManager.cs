@@ -106,7 +106,7 @@ namespace UI
 			GeneralUtilities.SetActiveIfNecessary(landscapeRightUI, ScreenManager.DeviceTilt == ScreenOrientation.LandscapeRight);
 			
 			// Enable raycasting only when the options menu is closed.
-			GetActiveRaycaster().enabled = ScreenStack.TopScreen == Screen.Game && !ignoreRaycastsOnNextFrame;
+			GetActiveRaycaster().enabled = ScreenStack.TopScreen == ScreenStack.ScreenType.GAME && !ignoreRaycastsOnNextFrame;
 			ignoreRaycastsOnNextFrame = false;
 			
 			// Position the UI in place.
@@ -227,7 +227,7 @@ namespace UI
 
 		public void OnClickOptionsButton()
         {
-			optionsManager.Toggle(skipAnimation: true);
+			optionsManager.Toggle(playSound: true);
 		}
 
 	}
