@@ -323,7 +323,25 @@ namespace Example
                 "engine screen={0}x{1} {2} camera size={3:0.00} rotation={4:0} music={5:0.0}dB effects={6:0.0}dB listener={7:0.00} cursor={8} ui={9} digits={10}",
                 Screen.width, Screen.height, Screen.fullScreen ? "fullscreen" : "windowed", scene.Camera.orthographicSize,
                 rotation > 180f ? rotation - 360f : rotation, music, effects, AudioListener.volume,
-                Cursor.visible ? "visible" : "hidden", activeUI, digits));
+                Cursor.visible ? "visible" : "hidden", activeUI, digits) + " alpha=" + Shader.GetGlobalFloat("globalAlpha").ToString("0.00", CultureInfo.InvariantCulture)
+                + " backLeavesApp=" + Input.backButtonLeavesApp.ToString().ToLowerInvariant());
+
+            MeshFilter cellIndicator = scene.CellIndicators.OrderByDescending(filter => filter.sharedMesh.colors32[0].a).First();
+            Console.WriteLine("indicators press=" + Hex(scene.PressIndicator.color) + At(scene.PressIndicator.transform)
+                + " cell=" + Hex(cellIndicator.sharedMesh.colors32[0]) + At(cellIndicator.transform)
+                + " tutorial=" + (scene.TutorialHand.enabled ? Hex(scene.TutorialHand.material.color) + At(scene.TutorialHand.transform) : "off"));
+        }
+
+        private static string Hex(Color32 color)
+        {
+            return string.Format("#{0:X2}{1:X2}{2:X2}{3:X2}", color.r, color.g, color.b, color.a);
+        }
+
+        // the cell under a world position, as "@row,col"
+        private static string At(Transform transform)
+        {
+            Bounds bounds = scene.PuzzleLoader.CurrentPuzzleBounds;
+            return "@" + Mathf.FloorToInt(bounds.max.y - transform.position.y) + "," + Mathf.FloorToInt(transform.position.x - bounds.min.x);
         }
     }
 }

@@ -45,6 +45,11 @@ namespace Example
         public AudioMixer Mixer { get; private set; }
         public EventSystem EventSystem { get; private set; }
 
+        // the indicators drawn over the puzzle: the press under the finger, the cell outlines and the tutorial hand
+        public SpriteRenderer PressIndicator { get; private set; }
+        public List<MeshFilter> CellIndicators { get; } = new List<MeshFilter>();
+        public MeshRenderer TutorialHand { get; private set; }
+
         // the canvases from the bottom to the top: a control is hidden by a raycast-blocking canvas above its own
         public List<GameObject> Canvases { get; } = new List<GameObject>();
 
@@ -202,6 +207,7 @@ namespace Example
             GameObject pressIndicator = new GameObject("press indicator", typeof(SpriteRenderer));
             pressIndicator.transform.SetParent(pressInputIndicator.transform);
             Set(pressInputIndicator, "indicatorParent", pressIndicator.transform);
+            PressIndicator = pressIndicator.GetComponent<SpriteRenderer>();
 
             CellInputIndicatorController cellIndicators = Manager<CellInputIndicatorController>();
             Set(cellIndicators, "renderers", Enumerable.Range(1, 2).Select(i =>
@@ -210,13 +216,15 @@ namespace Example
                 go.transform.SetParent(cellIndicators.transform);
                 CellInputIndicatorRenderer indicatorRenderer = go.AddComponent<CellInputIndicatorRenderer>();
                 Set(indicatorRenderer, "indicatorRenderer", go.GetComponent<MeshFilter>());
+                CellIndicators.Add(go.GetComponent<MeshFilter>());
                 return indicatorRenderer;
             }).ToArray());
 
             TutorialInputIndicator tutorial = Manager<TutorialInputIndicator>();
             GameObject hand = Indicator("tutorial hand", tutorial.transform);
             Set(tutorial, "indicatorParent", hand.transform);
-            Set(tutorial, "indicatorRenderer", hand.GetComponent<MeshRenderer>());
+            TutorialHand = hand.GetComponent<MeshRenderer>();
+            Set(tutorial, "indicatorRenderer", TutorialHand);
             Set(tutorial, "allPaths", new[] { JsonUtility.FromJson<Player.Path>(File.ReadAllText(Path.Combine(dataFolder, "tutorial_path.json"))) });
 
             NextPuzzleButtonAnimator animator = Manager<NextPuzzleButtonAnimator>();
@@ -227,20 +235,20 @@ namespace Example
             GlobalAudioSource globalAudioSource = Manager<GlobalAudioSource>();
             EffectsSource = globalAudioSource.gameObject.AddComponent<AudioSource>();
             Set(globalAudioSource, "audioSource", EffectsSource);
-            Set(globalAudioSource, "levelCounterSound", ClipConfig("level counter"));
+            Set(globalAudioSource, "levelCounterSound", ClipConfig("level-counter"));
             Set(globalAudioSource, "restartPuzzleButtonSound", ClipConfig("restart"));
-            Set(globalAudioSource, "openMenuButtonSound", ClipConfig("open menu"));
+            Set(globalAudioSource, "openMenuButtonSound", ClipConfig("open-menu"));
             Set(globalAudioSource, "backButtonSound", ClipConfig("back"));
             Set(globalAudioSource, "optionsRegularButtonSound", ClipConfig("option"));
-            Set(globalAudioSource, "nextPuzzleButtonFlashSound", ClipConfig("next flash"));
-            Set(globalAudioSource, "puzzleCompletedSound", ClipConfig("puzzle completed"));
-            Set(globalAudioSource, "cellPressSounds", Enumerable.Range(1, 3).Select(i => ClipConfig("cell press " + i)).ToArray());
+            Set(globalAudioSource, "nextPuzzleButtonFlashSound", ClipConfig("next-flash"));
+            Set(globalAudioSource, "puzzleCompletedSound", ClipConfig("puzzle-completed"));
+            Set(globalAudioSource, "cellPressSounds", Enumerable.Range(1, 3).Select(i => ClipConfig("cell-press-" + i)).ToArray());
 
             MusicAudioSource music = Manager<MusicAudioSource>();
             MusicSource = music.gameObject.AddComponent<AudioSource>();
             Set(music, "audioSource", MusicSource);
-            Set(music, "gameSong", Clip("game song"));
-            Set(music, "creditsSong", Clip("credits song"));
+            Set(music, "gameSong", Clip("game-song"));
+            Set(music, "creditsSong", Clip("credits-song"));
 
             Manager<UIFader>();
             Manager<ButtonStateController>();
@@ -327,7 +335,7 @@ namespace Example
                 GameObject ui = UIObject(orientation + " UI", canvas.transform, typeof(GraphicRaycaster));
                 Set(uiManager, orientation + "UI", ui);
                 Set(uiManager, orientation + "Raycaster", ui.GetComponent<GraphicRaycaster>());
-                GameObject counterRect = UIObject("level counter", ui.transform);
+                GameObject counterRect = UIObject("level-counter", ui.transform);
                 Set(levelCounter, "counterRect" + char.ToUpper(orientation[0]) + orientation.Substring(1), counterRect.transform);
             }
 
@@ -522,7 +530,9 @@ namespace Example
                 slider.onValueChanged.AddListener(onChanged);
                 Set(editor, field + "Slider", slider);
                 Set(editor, field + "SliderLabel", Text(name + " label", slider.transform));
-                Set(editor, field + "SliderValueIndicator", Text(name + " value", slider.transform));
+                TextMeshProUGUI valueText = Text(name + " value", slider.transform);
+                valueText.text = "0";
+                Set(editor, field + "SliderValueIndicator", valueText);
                 Image background = slider.GetComponent<Image>();
                 background.material = unlitMaterial;
                 Image knob = UIObject(name + " knob", slider.transform, typeof(Image)).GetComponent<Image>();

@@ -7,6 +7,7 @@ using Xunit;
 namespace Tests
 {
     // saving and loading through StorageUtilities in a temporary persistentDataPath
+    [Collection("persistentDataPath")]
     public class StorageTests
     {
         [System.Serializable]

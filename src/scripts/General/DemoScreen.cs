@@ -89,6 +89,7 @@ namespace General
             if (demoRoutine == null)
             {
                 demoRoutine = StartCoroutine(DemoRoutine(puzzleToStartAfterDemoScreen));
+                ScreenStack.UpdateTopScreen();
             }
         }
 
