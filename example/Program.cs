@@ -309,6 +309,8 @@ namespace Example
                     Console.WriteLine("text " + text.name + ": " + text.text.Replace(Environment.NewLine, " / "));
                 else if (component is Slider slider)
                     Console.WriteLine("slider " + slider.name + ": " + slider.value + (slider.IsInteractable() ? "" : " (not interactable)"));
+                else if (component is Image image && image.color != Color.white)
+                    Console.WriteLine("image " + image.name + ": " + Hex(image.color));
                 else if (component is Selectable selectable)
                     Console.WriteLine("button " + selectable.name + (IsReachable(selectable) ? "" : selectable.IsInteractable() ? " (covered)" : " (not interactable)"));
             }
