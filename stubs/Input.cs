@@ -52,11 +52,6 @@ namespace UnityEngine
             return mouseHeld[button] && !mouseHeldLastFrame[button];
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return !mouseHeld[button] && mouseHeldLastFrame[button];
-        }
-
         public static bool GetButtonDown(string buttonName)
         {
             return buttonsHeld.Contains(buttonName) && !buttonsHeldLastFrame.Contains(buttonName);

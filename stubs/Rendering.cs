@@ -120,10 +120,6 @@ namespace UnityEngine
             return globalFloats.TryGetValue(PropertyToID(name), out float value) ? value : 0f;
         }
 
-        public static Color GetGlobalColor(string name)
-        {
-            return globalColors.TryGetValue(PropertyToID(name), out Color value) ? value : Color.clear;
-        }
     }
 
     public class Material : Object

@@ -103,27 +103,11 @@ namespace UnityEngine.EventSystems
 
         public int pointerId { get; set; } = PointerInputModule.kMouseLeftId;
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
     }
 
     public abstract class PointerInputModule : UIBehaviour
     {
         public const int kMouseLeftId = -1;
-    }
-
-    public interface IPointerDownHandler
-    {
-        void OnPointerDown(PointerEventData eventData);
-    }
-
-    public interface IPointerUpHandler
-    {
-        void OnPointerUp(PointerEventData eventData);
-    }
-
-    public interface IPointerClickHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
     }
 
     public interface IDragHandler
@@ -155,7 +139,6 @@ namespace UnityEngine
 
         public float alpha { get; set; } = 1f;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
 
         public bool interactable
         {
@@ -192,9 +175,7 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor { get; set; }
-        public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color selectedColor { get; set; }
         public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
         public float fadeDuration { get; set; }
@@ -206,9 +187,7 @@ namespace UnityEngine.UI
                 return new ColorBlock
                 {
                     normalColor = new Color32(255, 255, 255, 255),
-                    highlightedColor = new Color32(245, 245, 245, 255),
                     pressedColor = new Color32(200, 200, 200, 255),
-                    selectedColor = new Color32(245, 245, 245, 255),
                     disabledColor = new Color32(200, 200, 200, 128),
                     colorMultiplier = 1f,
                     fadeDuration = 0.1f
@@ -218,7 +197,7 @@ namespace UnityEngine.UI
     }
 
     // a control that can be pressed; it tints its target graphic (at once, no fade) by its state
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
+    public class Selectable : UIBehaviour
     {
         private bool interactableValue = true;
         private ColorBlock colorBlock = ColorBlock.defaultColorBlock;
@@ -248,8 +227,6 @@ namespace UnityEngine.UI
                 CanvasGroup group = t.gameObject.GetComponent<CanvasGroup>();
                 if (group != null && !group.interactable)
                     return false;
-                if (group != null && group.ignoreParentGroups)
-                    break;
             }
             return true;
         }
@@ -295,7 +272,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : Events.UnityEvent
         {
@@ -360,9 +337,6 @@ namespace UnityEngine.UI
 
     public class RectOffset
     {
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
         public int bottom { get; set; }
     }
 
@@ -384,7 +358,6 @@ namespace UnityEngine.UI
     public struct UIVertex
     {
         public Vector3 position;
-        public Color32 color;
         public Vector2 uv1;
     }
 
