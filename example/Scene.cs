@@ -33,6 +33,10 @@ namespace Example
         private Mesh quadMesh;
         private Material unlitMaterial;
         private Camera overlayCamera;
+        private Mesh[] digitMeshes;
+        private Mesh rootMesh;
+        private MeshFilter staticPrefab, colorablePrefab;
+        private ColorConfiguration[] themes;
 
         public Camera Camera { get; private set; }
         public PlayManager PlayManager { get; private set; }
@@ -57,7 +61,7 @@ namespace Example
         {
             dataFolder = Path.Combine(AppContext.BaseDirectory, "Data");
             BuildAssets();
-            BuildManagers(LoadPack(packFile ?? Path.Combine(dataFolder, "puzzle_pack.json")), isDemo);
+            BuildManagers(LoadAsset<PuzzlePack>(packFile ?? Path.Combine(dataFolder, "puzzle_pack.json")), isDemo);
             BuildGameUI();
             BuildOptionsUI();
             BuildCreditsUI();
@@ -74,7 +78,7 @@ namespace Example
 
         // ------------------------------ assets ------------------------------
 
-        private Mesh digitPlaceholder(string name)
+        private static Mesh Placeholder(string name)
         {
             Mesh mesh = new Mesh { name = name };
             mesh.vertices = new[] { new Vector3(-0.5f, -0.5f), new Vector3(0.5f, 0.5f), new Vector3(0.5f, -0.5f), new Vector3(-0.5f, 0.5f) };
@@ -82,16 +86,11 @@ namespace Example
             return mesh;
         }
 
-        private Mesh[] digitMeshes;
-        private Mesh rootMesh;
-        private MeshFilter staticPrefab, colorablePrefab;
-        private ColorConfiguration[] themes;
-
         private void BuildAssets()
         {
-            quadMesh = digitPlaceholder("quad");
-            rootMesh = digitPlaceholder("root");
-            digitMeshes = Enumerable.Range(0, 10).Select(d => digitPlaceholder("digit " + d)).ToArray();
+            quadMesh = Placeholder("quad");
+            rootMesh = Placeholder("root");
+            digitMeshes = Enumerable.Range(0, 10).Select(d => Placeholder("digit " + d)).ToArray();
             unlitMaterial = new Material(Shader.Find("Unlit"));
             staticPrefab = MakeRendererPrefab("static element renderer");
             colorablePrefab = MakeRendererPrefab("colorable element renderer");
@@ -118,11 +117,6 @@ namespace Example
             return asset;
         }
 
-        private static PuzzlePack LoadPack(string file)
-        {
-            return LoadAsset<PuzzlePack>(file);
-        }
-
         private static AudioClip Clip(string name)
         {
             return AudioClip.Create(name, 1, 1, 44100, false);
@@ -135,7 +129,7 @@ namespace Example
             return config;
         }
 
-        private static Sprite Sprite(string name, int size)
+        private static Sprite MakeSprite(string name, int size)
         {
             return UnityEngine.Sprite.Create(new Texture2D(size, size) { name = name }, new Rect(0f, 0f, size, size), new Vector2(0.5f, 0.5f));
         }
@@ -351,7 +345,7 @@ namespace Example
             Control<Button>("restart", canvas.transform, uiManager.OnClickRestartPuzzleButton);
             Button options = Control<Button>("options", canvas.transform, uiManager.OnClickOptionsButton);
             ImageSizeLimiter limiter = options.gameObject.AddComponent<ImageSizeLimiter>();
-            options.GetComponent<Image>().sprite = Sprite("options icon", 64);
+            options.GetComponent<Image>().sprite = MakeSprite("options icon", 64);
             Set(limiter, "rectTransform", options.transform);
             Set(limiter, "image", options.GetComponent<Image>());
             Set(limiter, "belongsToLandscapeUI", true);
@@ -664,19 +658,6 @@ namespace Example
                     return (T)field.GetValue(target);
             }
             throw new MissingFieldException(target.GetType().Name, fieldName);
-        }
-
-        // serialized references that are still empty (a check for whoever changes the scene)
-        public IEnumerable<string> EmptyReferences()
-        {
-            foreach (Component component in AllComponents().Where(c => c is MonoBehaviour))
-            {
-                foreach (FieldInfo field in SerializedFields(component.GetType()))
-                {
-                    if (typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType) && field.GetValue(component) as UnityEngine.Object == null)
-                        yield return component.GetType().Name + "." + field.Name;
-                }
-            }
         }
     }
 }

@@ -48,11 +48,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static void Destroy(Object obj, float t = 0f)
         {
             if (IsNull(obj))
@@ -473,11 +468,6 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-
-        public override string ToString()
-        {
-            return width + " x " + height;
-        }
     }
 
     public static class Screen
