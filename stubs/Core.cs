@@ -194,7 +194,7 @@ namespace UnityEngine
             Dictionary<object, object> map = new Dictionary<object, object>();
             GameObject clone = CloneWithoutMessages(parent, map, name + "(Clone)");
             foreach (Component component in clone.GetComponentsInChildren<Component>(true))
-                CopyFieldsRemapped(map.First(kv => kv.Value == component).Key, component, map);
+                CopyFieldsRemapped(map.First(kv => ReferenceEquals(kv.Value, component)).Key, component, map);
             foreach (Component component in clone.GetComponentsInChildren<Component>(true))
                 Engine.OnComponentAdded(component);
             return clone;

@@ -20,7 +20,7 @@ namespace UnityEngine
                 for (Type type = objectType; type != null && type != typeof(object); type = type.BaseType)
                 {
                     fields.AddRange(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .Where(f => !f.IsInitOnly && !f.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+                        .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && !typeof(Delegate).IsAssignableFrom(f.FieldType)
                             && (f.IsPublic || f.IsDefined(typeof(SerializeField)))));
                 }
                 return fields;
