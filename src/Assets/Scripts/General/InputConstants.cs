@@ -10,9 +10,7 @@ namespace General
         //mouse button indices as used by Input.GetMouseButton
         public enum MouseButton
         {
-            Left = 0,
-            Right = 1,
-            Middle = 2
+            Left = 0
         }
     }
 }
