@@ -62,7 +62,7 @@ namespace Example
 
             scene = new Scene(packFile, isDemo);
             Engine.StartScene();
-            Engine.RunFor(1.5f);
+            Wait(1.5f);
             PrintSnapshot();
 
             string line;
