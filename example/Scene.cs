@@ -354,11 +354,21 @@ namespace Example
             Set(platform, "quitButton", quit.gameObject);
         }
 
-        // a row of the options menu: label, value text and, where given, the arrows
-        private (TextMeshProUGUI label, TextMeshProUGUI text) Row(string name, Transform content)
+        // a row of the options menu: its label and value text, set on the handler's fields named after the setting
+        private (TextMeshProUGUI label, TextMeshProUGUI text) Row(string name, Transform content, OptionButtonsHandler handler, string setting)
         {
             GameObject row = UIObject(name + " row", content);
-            return (Text(name + " label", row.transform), Text(name + " text", row.transform));
+            (TextMeshProUGUI label, TextMeshProUGUI text) texts = (Text(name + " label", row.transform), Text(name + " text", row.transform));
+            Set(handler, setting + "Label", texts.label);
+            Set(handler, setting + "Text", texts.text);
+            return texts;
+        }
+
+        // the arrows that step a setting down and up
+        private void StepArrows(string name, TextMeshProUGUI text, OptionButtonsHandler handler, string setting, Action<bool> onClick)
+        {
+            Set(handler, setting + "DecreaseButton", Arrow(name + "-", text.transform, () => onClick(false)));
+            Set(handler, setting + "IncreaseButton", Arrow(name + "+", text.transform, () => onClick(true)));
         }
 
         private void BuildOptionsUI()
@@ -389,44 +399,24 @@ namespace Example
             Set(handler, "optionButtonsCanvasGroup", content.GetComponent<CanvasGroup>());
             Set(handler, "scrollbarCanvasGroup", UIObject("options scrollbar", scrollArea.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>());
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) music = Row("music", content.transform);
-            Set(handler, "musicVolumeLabel", music.label);
-            Set(handler, "musicVolumeText", music.text);
-            Set(handler, "musicVolumeDecreaseButton", Arrow("music-", music.text.transform, () => handler.OnClickMusicVolumeButton(false)));
-            Set(handler, "musicVolumeIncreaseButton", Arrow("music+", music.text.transform, () => handler.OnClickMusicVolumeButton(true)));
+            StepArrows("music", Row("music", content.transform, handler, "musicVolume").text, handler, "musicVolume", handler.OnClickMusicVolumeButton);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) effects = Row("effects", content.transform);
-            Set(handler, "effectsVolumeLabel", effects.label);
-            Set(handler, "effectsVolumeText", effects.text);
-            Set(handler, "effectsVolumeDecreaseButton", Arrow("effects-", effects.text.transform, () => handler.OnClickEffectsVolumeButton(false)));
-            Set(handler, "effectsVolumeIncreaseButton", Arrow("effects+", effects.text.transform, () => handler.OnClickEffectsVolumeButton(true)));
+            StepArrows("effects", Row("effects", content.transform, handler, "effectsVolume").text, handler, "effectsVolume", handler.OnClickEffectsVolumeButton);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) cellSize = Row("cellsize", content.transform);
-            Set(handler, "maximumCellSizeLabel", cellSize.label);
-            Set(handler, "maximumCellSizeText", cellSize.text);
-            Set(handler, "maximumCellSizeDecreaseButton", Arrow("cellsize-", cellSize.text.transform, () => handler.OnClickMaxCellSizeButton(false)));
-            Set(handler, "maximumCellSizeIncreaseButton", Arrow("cellsize+", cellSize.text.transform, () => handler.OnClickMaxCellSizeButton(true)));
+            StepArrows("cellsize", Row("cellsize", content.transform, handler, "maximumCellSize").text, handler, "maximumCellSize", handler.OnClickMaxCellSizeButton);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) display = Row("display", content.transform);
-            Set(handler, "displayModeLabel", display.label);
-            Set(handler, "displayModeText", display.text);
+            (TextMeshProUGUI label, TextMeshProUGUI text) display = Row("display", content.transform, handler, "displayMode");
             Set(handler, "displayModeButton", Control<FullScreenToggleButton>("display", display.text.transform, handler.OnClickDisplayButton).gameObject);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) resolution = Row("resolution", content.transform);
-            Set(handler, "resolutionLabel", resolution.label);
-            Set(handler, "resolutionText", resolution.text);
+            (TextMeshProUGUI label, TextMeshProUGUI text) resolution = Row("resolution", content.transform, handler, "resolution");
             Set(handler, "resolutionButton", resolution.text.transform.parent.gameObject);
             Control<Button>("resolution-", resolution.text.transform, () => handler.OnClickResolutionButton(false));
             Control<Button>("resolution+", resolution.text.transform, () => handler.OnClickResolutionButton(true));
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) autoMouse = Row("automouse", content.transform);
-            Set(handler, "autoMouseDragLabel", autoMouse.label);
-            Set(handler, "autoMouseDragText", autoMouse.text);
+            (TextMeshProUGUI label, TextMeshProUGUI text) autoMouse = Row("automouse", content.transform, handler, "autoMouseDrag");
             Set(handler, "autoMouseDragButton", Control<Button>("automouse", autoMouse.text.transform, handler.OnClickAutoMouseDragButton).gameObject);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) theme = Row("theme", content.transform);
-            Set(handler, "colorThemeLabel", theme.label);
-            Set(handler, "colorThemeText", theme.text);
+            (TextMeshProUGUI label, TextMeshProUGUI text) theme = Row("theme", content.transform, handler, "colorTheme");
             TextMeshProUGUI active = Text("theme active", theme.label.transform);
             active.text = "*";
             Set(handler, "colorThemeActivationIndicator", active);

@@ -1,4 +1,3 @@
-using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -8,16 +7,11 @@ namespace Tests
     {
         private const string openCredits = "click options;wait 1;click credits;";
 
-        private static string[] Listings(ExampleRun run)
-        {
-            return run.Output.Split("> ui").Skip(1).ToArray();
-        }
-
         [Fact]
         public void CreditsRollWithTheirSongAndCloseByThemselves()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openCredits + "wait 7;ui;wait 12;ui;wait 8;ui;wait 10");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Equal("CREDITS", ExampleRun.Field(run.Snapshots[3], "screen"));
             Assert.Equal("credits-song", ExampleRun.Field(run.Snapshots[3], "music"));
@@ -34,7 +28,7 @@ namespace Tests
         public void InputShowsTheBackButtonForThreeSecondsAndItCloses()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openCredits + "wait 3;ui;hover 0 0;wait 0.5;ui;wait 3.5;ui;hover 1 1;wait 0.5;click credits-back;wait 2");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Contains("button credits-back (not interactable)", listings[0]);
             Assert.Contains("cursor=hidden", listings[0]);
@@ -49,7 +43,7 @@ namespace Tests
         public void BackKeyLeavesTheAppOnlyOnTheGameScreenAndElseGoesBack()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), "ui;" + openCredits + "wait 2;ui;key cancel;wait 2;ui;key cancel;wait 1;ui");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Contains("backLeavesApp=true", listings[0]);
             Assert.Contains("backLeavesApp=false", listings[1]);

@@ -45,6 +45,9 @@ namespace Tests
 
         public string Last { get { return Snapshots[Snapshots.Count - 1]; } }
 
+        // what each `ui` command listed, in order
+        public string[] Listings { get { return Output.Split("> ui").Skip(1).ToArray(); } }
+
         // a field of a snapshot's first line, such as "done" or "screen"
         public static string Field(string snapshot, string name)
         {

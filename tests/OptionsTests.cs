@@ -32,7 +32,7 @@ namespace Tests
         public void VolumesStepByTenAndMuteTheListenerAtZero()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), open + "ui;click music-;wait 0.1;ui;" + Repeat("click music-", 9) + Repeat("click effects-", 10) + "ui");
-            string[] listings = run.Output.Split("> ui").Skip(1).ToArray();
+            string[] listings = run.Listings;
 
             Assert.Contains("text music text: 100%", listings[0]);
             Assert.Contains("button music+ (not interactable)", listings[0]);
@@ -50,7 +50,7 @@ namespace Tests
         public void MaximumCellSizeStepsAndSetsTheCameraSize()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), open + "ui;click cellsize-;wait 0.1;click cellsize-;wait 0.1;ui");
-            string[] listings = run.Output.Split("> ui").Skip(1).ToArray();
+            string[] listings = run.Listings;
 
             Assert.Contains("text cellsize text: 10", listings[0]);
             Assert.Contains("button cellsize+ (not interactable)", listings[0]);
@@ -63,7 +63,7 @@ namespace Tests
         public void DisplayModeTogglesAndResolutionsStep()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), open + "click display;wait 0.2;ui;click resolution-;wait 0.2;ui;click display;wait 0.2;ui");
-            string[] listings = run.Output.Split("> ui").Skip(1).ToArray();
+            string[] listings = run.Listings;
 
             Assert.Contains("text display text: Fullscreen", listings[0]);
             Assert.Contains("engine screen=1920x1080 fullscreen", listings[0]);
@@ -77,7 +77,7 @@ namespace Tests
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), open + "click theme-;wait 0.1;ui;click theme+;wait 0.1;click theme+;wait 0.1;click alttheme+;wait 0.1;click swap+;wait 0.1;ui;"
                 + "click swap-;wait 0.1;click swap-;wait 0.1;ui;click back;wait 2");
-            string[] listings = run.Output.Split("> ui").Skip(1).ToArray();
+            string[] listings = run.Listings;
 
             Assert.Contains("text theme text: Custom 5", listings[0]);
             Assert.Contains("text theme text: Light", listings[1]);

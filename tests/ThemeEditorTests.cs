@@ -10,16 +10,11 @@ namespace Tests
         // theme A becomes Custom 5 (the one before Dark) and its editor opens
         private const string openEditor = "click options;wait 1;ui;click theme-;wait 0.1;click edit;wait 1;";
 
-        private static string[] Listings(ExampleRun run)
-        {
-            return run.Output.Split("> ui").Skip(1).ToArray();
-        }
-
         [Fact]
         public void EditorOpensForACustomThemeAndWalksTheColoursRound()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openEditor + "ui;click color-;wait 0.1;ui;click color+;wait 0.1;click color+;wait 0.1;ui");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Contains("button edit (not interactable)", listings[0]);
             Assert.DoesNotContain("color text", listings[0]);
@@ -35,7 +30,7 @@ namespace Tests
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openEditor + "slide hue 120;wait 0.1;ui;click color+;wait 0.1;click undo;wait 0.1;ui;"
                 + "click undo;wait 0.1;ui;click redo;wait 0.1;ui");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Contains("text hue value: 120", listings[1]);
             Assert.Contains("image landscape preview: #1E241EFF", listings[1]);
@@ -53,8 +48,8 @@ namespace Tests
         public void ResetsCopyFromThePresetAndCanBeUndone()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openEditor + "click preset+;wait 0.1;click resetcolor;wait 0.1;ui;click color+;wait 0.1;click resettheme;wait 0.1;ui;click undo;wait 0.1;ui");
-            string[] listings = Listings(run);
-            string lightBackground = Listings(run)[1].Split('\n').First(line => line.StartsWith("image landscape preview"));
+            string[] listings = run.Listings;
+            string lightBackground = listings[1].Split('\n').First(line => line.StartsWith("image landscape preview"));
 
             Assert.Contains("text preset text: Light", listings[1]);
             Assert.NotEqual("image landscape preview: #241E1EFF", lightBackground);

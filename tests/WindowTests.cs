@@ -9,11 +9,6 @@ namespace Tests
     // window size, orientation and quitting through the start
     public class WindowTests
     {
-        private static string[] Listings(ExampleRun run)
-        {
-            return run.Output.Split("> ui").Skip(1).ToArray();
-        }
-
         private static float CameraSize(string listing)
         {
             return float.Parse(Regex.Match(listing, @"camera size=(\S+)").Groups[1].Value, CultureInfo.InvariantCulture);
@@ -24,7 +19,7 @@ namespace Tests
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), "ui;screen 720 1280;wait 0.1;ui;wait 1;ui;click options;wait 1;click theme-;wait 0.1;click edit;wait 1;ui;"
                 + "screen 1280 720;wait 1;ui");
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.Contains("rotation=-90 music", listings[0]);
             Assert.Contains("ui=landscapeLeft digits=LandscapeLeft", listings[0]);
@@ -45,7 +40,7 @@ namespace Tests
             string pack = Path.Combine(folder, "pack.json");
             File.WriteAllText(pack, "{\"puzzles\":[{\"rows\":1,\"cols\":20,\"data\":[-1," + string.Join(",", Enumerable.Repeat(1, 19)) + "]}]}");
             ExampleRun run = new ExampleRun(folder, "ui;screen 720 1280;wait 0.1;ui", "--pack", pack);
-            string[] listings = Listings(run);
+            string[] listings = run.Listings;
 
             Assert.InRange(CameraSize(listings[0]), 10.1f, 13f);
             Assert.InRange(CameraSize(listings[1]) * 2f * 720f / 1280f, 20.1f, 26f);
