@@ -355,9 +355,9 @@ namespace Example
         }
 
         // a row of the options menu: its label and value text, set on the handler's fields named after the setting
-        private (TextMeshProUGUI label, TextMeshProUGUI text) Row(string name, Transform content, OptionButtonsHandler handler, string setting)
+        private (TextMeshProUGUI label, TextMeshProUGUI text) Row(string name, Transform content, OptionButtonsHandler handler, string setting, params Type[] components)
         {
-            GameObject row = UIObject(name + " row", content);
+            GameObject row = UIObject(name + " row", content, components);
             (TextMeshProUGUI label, TextMeshProUGUI text) texts = (Text(name + " label", row.transform), Text(name + " text", row.transform));
             Set(handler, setting + "Label", texts.label);
             Set(handler, setting + "Text", texts.text);
@@ -369,6 +369,24 @@ namespace Example
         {
             Set(handler, setting + "DecreaseButton", Arrow(name + "-", text.transform, () => onClick(false)));
             Set(handler, setting + "IncreaseButton", Arrow(name + "+", text.transform, () => onClick(true)));
+        }
+
+        // a colour theme slot: whether it is the puzzle's, the arrows that change its theme and the button that edits it
+        private GameObject ThemeRow(string name, Transform content, OptionButtonsHandler handler, string setting, bool isAlternate, Action<bool> onChange)
+        {
+            (TextMeshProUGUI label, TextMeshProUGUI text) row = Row(name, content, handler, setting, typeof(CanvasGroup));
+            TextMeshProUGUI active = Text(name + " active", row.label.transform);
+            active.text = "*";
+            Set(handler, setting + "ActivationIndicator", active);
+            Arrow(name + "-", row.text.transform, () => onChange(false), handler.OnEndClickOnPotentialThemeChangingButton);
+            Arrow(name + "+", row.text.transform, () => onChange(true), handler.OnEndClickOnPotentialThemeChangingButton);
+            string editName = isAlternate ? "altedit" : "edit";
+            Button edit = Control<Button>(editName, row.label.transform, () => handler.OnClickEditTheme(isAlternate));
+            Set(handler, setting + "EditButton", edit);
+            Set(handler, setting + "EditButtonRenderer", edit.GetComponent<CanvasRenderer>());
+            Set(handler, setting + "EditButtonImage", edit.GetComponent<Image>());
+            Set(handler, setting + "EditButtonText", Text(editName + " label", edit.transform));
+            return row.label.transform.parent.gameObject;
         }
 
         private void BuildOptionsUI()
@@ -416,48 +434,21 @@ namespace Example
             (TextMeshProUGUI label, TextMeshProUGUI text) autoMouse = Row("automouse", content.transform, handler, "autoMouseDrag");
             Set(handler, "autoMouseDragButton", Control<Button>("automouse", autoMouse.text.transform, handler.OnClickAutoMouseDragButton).gameObject);
 
-            (TextMeshProUGUI label, TextMeshProUGUI text) theme = Row("theme", content.transform, handler, "colorTheme");
-            TextMeshProUGUI active = Text("theme active", theme.label.transform);
-            active.text = "*";
-            Set(handler, "colorThemeActivationIndicator", active);
-            Arrow("theme-", theme.text.transform, () => handler.OnClickColorThemeChange(false), handler.OnEndClickOnPotentialThemeChangingButton);
-            Arrow("theme+", theme.text.transform, () => handler.OnClickColorThemeChange(true), handler.OnEndClickOnPotentialThemeChangingButton);
-            Button edit = Control<Button>("edit", theme.label.transform, () => handler.OnClickEditTheme(false));
-            Set(handler, "colorThemeEditButton", edit);
-            Set(handler, "colorThemeEditButtonRenderer", edit.GetComponent<CanvasRenderer>());
-            Set(handler, "colorThemeEditButtonImage", edit.GetComponent<Image>());
-            Set(handler, "colorThemeEditButtonText", Text("edit label", edit.transform));
-
-            GameObject altRow = UIObject("alttheme row", content.transform, typeof(CanvasGroup));
+            ThemeRow("theme", content.transform, handler, "colorTheme", false, handler.OnClickColorThemeChange);
+            GameObject altRow = ThemeRow("alttheme", content.transform, handler, "alternateTheme", true, handler.OnClickAlternateThemeChange);
             Set(handler, "alternateThemeCanvasGroup", altRow.GetComponent<CanvasGroup>());
-            TextMeshProUGUI altLabel = Text("alttheme label", altRow.transform);
-            TextMeshProUGUI altText = Text("alttheme text", altRow.transform);
-            Set(handler, "alternateThemeLabel", altLabel);
-            Set(handler, "alternateThemeText", altText);
-            TextMeshProUGUI altActive = Text("alttheme active", altLabel.transform);
-            altActive.text = "*";
-            Set(handler, "alternateThemeActivationIndicator", altActive);
-            Arrow("alttheme-", altText.transform, () => handler.OnClickAlternateThemeChange(false), handler.OnEndClickOnPotentialThemeChangingButton);
-            Set(handler, "alternateThemeNextButton", Arrow("alttheme+", altText.transform, () => handler.OnClickAlternateThemeChange(true), handler.OnEndClickOnPotentialThemeChangingButton));
-            Button altEdit = Control<Button>("altedit", altLabel.transform, () => handler.OnClickEditTheme(true));
-            Set(handler, "alternateThemeEditButton", altEdit);
-            Set(handler, "alternateThemeEditButtonRenderer", altEdit.GetComponent<CanvasRenderer>());
-            Set(handler, "alternateThemeEditButtonImage", altEdit.GetComponent<Image>());
-            Set(handler, "alternateThemeEditButtonText", Text("altedit label", altEdit.transform));
+            Set(handler, "alternateThemeNextButton", Control("alttheme+"));
 
-            GameObject swapRow = UIObject("swap row", content.transform, typeof(CanvasGroup));
-            Set(handler, "themeSwapIntervalCanvasGroup", swapRow.GetComponent<CanvasGroup>());
-            Set(handler, "themeSwapIntervalLabel", Text("swap label", swapRow.transform));
-            TextMeshProUGUI swapText = Text("swap text", swapRow.transform);
-            Set(handler, "themeSwapIntervalText", swapText);
+            TextMeshProUGUI swapText = Row("swap", content.transform, handler, "themeSwapInterval", typeof(CanvasGroup)).text;
+            Set(handler, "themeSwapIntervalCanvasGroup", swapText.transform.parent.GetComponent<CanvasGroup>());
             Arrow("swap-", swapText.transform, () => handler.OnClickThemeSwapIntervalChange(false), handler.OnEndClickOnPotentialThemeChangingButton);
             Arrow("swap+", swapText.transform, () => handler.OnClickThemeSwapIntervalChange(true), handler.OnEndClickOnPotentialThemeChangingButton);
-            Set(handler, "lastTransformBeforeColorEditor", swapRow.transform);
+            Set(handler, "lastTransformBeforeColorEditor", swapText.transform.parent);
 
             BuildColorEditor(content.transform, handler, editor);
             ButtonChildColorUpdater colorUpdater = menu.gameObject.AddComponent<ButtonChildColorUpdater>();
-            Set(colorUpdater, "copyColorFrom", new[] { edit.GetComponent<CanvasRenderer>(), altEdit.GetComponent<CanvasRenderer>() });
-            Set(colorUpdater, "copyColorTo", new Graphic[] { edit.GetComponent<Image>(), altEdit.GetComponent<Image>() });
+            Set(colorUpdater, "copyColorFrom", new[] { Control("edit").GetComponent<CanvasRenderer>(), Control("altedit").GetComponent<CanvasRenderer>() });
+            Set(colorUpdater, "copyColorTo", new Graphic[] { Control("edit").GetComponent<Image>(), Control("altedit").GetComponent<Image>() });
         }
 
         private void BuildColorEditor(Transform content, OptionButtonsHandler handler, ColorThemeEditor editor)
