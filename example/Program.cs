@@ -98,9 +98,12 @@ namespace Example
                 case "move": Press(Cell(words), true, TouchPhase.Moved); break;
                 case "up": Press(pointer, false, TouchPhase.Ended); break;
                 case "hover": pointer = Cell(words); Input.mousePosition = pointer; Frame(); break;
-                case "click": Click(words[1], 0f); break;
-                case "hold": Click(words[1], Number(words[2])); break;
-                case "slide": Slide(words[1], Number(words[2])); break;
+                case "click": PressControl(words[1], scene.Control(words[1]), 0f, null); break;
+                case "hold": PressControl(words[1], scene.Control(words[1]), Number(words[2]), null); break;
+                case "slide":
+                    Slider slider = scene.Control(words[1]) as Slider;
+                    PressControl(words[1], slider, 0f, () => slider.value = Number(words[2]));
+                    break;
                 case "key":
                     Input.SetButton(InputConstants.CancelButton, true);
                     Frame();
@@ -173,10 +176,9 @@ namespace Example
             Frame();
         }
 
-        // a press and release on a UI control, delivered only where Unity's raycast would reach it
-        private static void Click(string name, float holdSeconds)
+        // a press and release on a UI control, delivered only where Unity's raycast would reach it; onPress acts while it is down
+        private static void PressControl(string name, Selectable control, float holdSeconds, Action onPress)
         {
-            Selectable control = scene.Control(name);
             if (control == null || !IsReachable(control))
             {
                 Console.WriteLine(name + " is not clickable");
@@ -186,6 +188,7 @@ namespace Example
             scene.EventSystem.pointerIsOverUI = true;
             SetPointerHeld(true);
             control.OnPointerDown(eventData);
+            onPress?.Invoke();
             Frame();
             if (holdSeconds > 0f)
                 Wait(holdSeconds);
@@ -208,25 +211,6 @@ namespace Example
             {
                 Input.SetMouseButton(0, held);
             }
-        }
-
-        private static void Slide(string name, float value)
-        {
-            if (!(scene.Control(name) is Slider slider) || !IsReachable(slider))
-            {
-                Console.WriteLine(name + " is not clickable");
-                return;
-            }
-            PointerEventData eventData = new PointerEventData(scene.EventSystem);
-            scene.EventSystem.pointerIsOverUI = true;
-            SetPointerHeld(true);
-            slider.OnPointerDown(eventData);
-            slider.value = value;
-            Frame();
-            SetPointerHeld(false);
-            slider.OnPointerUp(eventData);
-            Frame();
-            scene.EventSystem.pointerIsOverUI = false;
         }
 
         // no canvas group above it is faded out completely
