@@ -37,6 +37,7 @@ namespace Example
         private Mesh rootMesh;
         private MeshFilter staticPrefab, colorablePrefab;
         private ColorConfiguration[] themes;
+        private ColorConfiguration specialTheme;
 
         public Camera Camera { get; private set; }
         public PlayManager PlayManager { get; private set; }
@@ -99,6 +100,7 @@ namespace Example
             string[] themeIDs = { ThemesData.darkThemeID, ThemesData.lightThemeID, ThemesData.wineThemeID, ThemesData.coolThemeID, ThemesData.rosyThemeID,
                 ThemesData.desertThemeID, ThemesData.deuteranopiaThemeID, ThemesData.protanopiaThemeID, ThemesData.tritanopiaThemeID };
             themes = themeIDs.Select(id => LoadAsset<ColorConfiguration>(Path.Combine(dataFolder, "themes", id + ".json"))).ToArray();
+            specialTheme = LoadAsset<ColorConfiguration>(Path.Combine(dataFolder, "themes", "Special.json"));
         }
 
         private MeshFilter MakeRendererPrefab(string name)
@@ -168,6 +170,7 @@ namespace Example
             Set(PuzzleLoader, "rootMesh", rootMesh);
             Set(PuzzleLoader, "digitMeshes", digitMeshes);
             Set(PuzzleLoader, "darkColorConfiguration", themes[0]);
+            Set(PuzzleLoader, "specialColorConfiguration", specialTheme);
 
             EdgeLoader edgeLoader = Manager<EdgeLoader>();
             Set(edgeLoader, "staticElementRendererPrefab", staticPrefab);

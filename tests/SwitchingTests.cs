@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EndingCreditsShowOnceAfterPuzzle500AndThenPuzzle501Starts()
+        public void EndingCreditsShowOnceAfterPuzzle500AndThenPuzzle501StartsInTheSpecialColours()
         {
             string folder = ExampleRun.NewDataFolder();
             string pack = WritePack(folder, 501);
@@ -127,8 +127,14 @@ namespace Tests
             Assert.Equal("GAME", ExampleRun.Field(run.Last, "screen"));
             Assert.Equal("501/501", ExampleRun.Field(run.Last, "puzzle"));
 
+            Assert.Equal("#0E2822", ExampleRun.Field(run.Last, "bg"));
+
             Application.persistentDataPath = folder;
             Assert.Contains("\"hasViewedEndingCredits\":true", JsonUtility.ToJson(StorageUtilities.LoadFromFile<SaveData>("/data_save.pgs", true)));
+
+            // a colour-blind theme A is not replaced by the special colours
+            StorageUtilities.SaveToFile(JsonUtility.FromJson<ThemesData>("{\"colorTheme\":\"Deuteranopia\"}"), "/data_themes.json", false, true);
+            Assert.Equal("#202024", ExampleRun.Field(new ExampleRun(folder, "wait 1", "--pack", pack).Last, "bg"));
         }
     }
 }
