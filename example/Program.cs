@@ -77,7 +77,7 @@ namespace Example
                     if (!Run(words))
                         break;
                 }
-                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException)
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException)
                 {
                     Console.WriteLine("? " + line.Trim());
                     continue;
@@ -102,7 +102,8 @@ namespace Example
                 case "hold": PressControl(words[1], scene.Control(words[1]), Number(words[2]), null); break;
                 case "slide":
                     Slider slider = scene.Control(words[1]) as Slider;
-                    PressControl(words[1], slider, 0f, () => slider.value = Number(words[2]));
+                    float value = Number(words[2]);
+                    PressControl(words[1], slider, 0f, () => slider.value = value);
                     break;
                 case "key":
                     Input.SetButton(InputConstants.CancelButton, true);

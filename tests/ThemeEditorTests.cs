@@ -29,7 +29,7 @@ namespace Tests
         public void SlidersChangeTheColourAndUndoRedoStepThroughTheReleases()
         {
             ExampleRun run = new ExampleRun(ExampleRun.NewDataFolder(), openEditor + "slide hue 120;wait 0.1;ui;click color+;wait 0.1;click undo;wait 0.1;ui;"
-                + "click undo;wait 0.1;ui;click redo;wait 0.1;ui");
+                + "click undo;wait 0.1;ui;click redo;wait 0.1;ui;click color-;wait 0.1;slide brightness 200;wait 0.1;ui");
             string[] listings = run.Listings;
 
             Assert.Contains("text hue value: 120", listings[1]);
@@ -42,6 +42,9 @@ namespace Tests
             Assert.Contains("image landscape preview: #241E1EFF", listings[3]);
             Assert.Contains("button undo (not interactable)", listings[3]);
             Assert.Contains("text hue value: 120", listings[4]);
+            // root 9, beyond the theme's own roots, starts opaque so that the sliders can give it a colour
+            Assert.Contains("text color text: Root color 9", listings[5]);
+            Assert.Contains("image cell: #C8C8C8FF", listings[5]);
         }
 
         [Fact]

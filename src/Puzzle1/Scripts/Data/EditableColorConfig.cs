@@ -32,7 +32,7 @@ namespace Puzzles {
                 default:
                     int rootIndex = (int)editableColor;
                     if (roots == null || rootIndex < 0 || rootIndex >= roots.Length)
-                        return new HSV32();
+                        return new HSV32(0, 0, 0, 255);
                     return roots[rootIndex];
             }
         }
