@@ -91,7 +91,7 @@ namespace Player
 
                 if (indicatedCell == null && Input.mousePresent)
                 {
-                    Coords? mouseCell = inputHandler.PointerToCellCoords(-1, Input.mousePosition);
+                    Coords? mouseCell = inputHandler.PointerToCellCoords(PuzzleRawInputHandler.leftMousePointerID, Input.mousePosition);
                     IndicateCellIfConnectedToRoot(previouslyIndicatedCell, mouseCell, HighlightIndicatorWidth, colorConfig.HighlitCellColor);
 
                     if (indicatedCell == null && mouseCell != null)
@@ -116,7 +116,7 @@ namespace Player
             {
                 Coords root = solutionManager.GetCellStatus(potentialNewIndicatedCell ?? default).PotentialRootCoords;
 
-                if (puzzle.Cell(root.row, root.col) == -1)
+                if (puzzle.Cell(root.row, root.col) == Puzzle.root)
                 {
                     IndicateCell(previousCell, potentialNewIndicatedCell ?? default, targetWidth, indicatorColor);
                 }

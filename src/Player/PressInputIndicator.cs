@@ -67,7 +67,7 @@ public class PressInputIndicator : MonoBehaviour
 				didDrawIndicator = true;
 				Coords? targetCellRoot = this.solutionManager.GetCellStatus(targetCell.Value).PotentialRootCoords;
 
-				if( this.puzzle.Cell(targetCellRoot.Value.row, targetCellRoot.Value.col) == -1 && targetCell == this.inputHandler.CellUnderActivePointer )
+				if( this.puzzle.Cell(targetCellRoot.Value.row, targetCellRoot.Value.col) == Puzzle.root && targetCell == this.inputHandler.CellUnderActivePointer )
 				{
 					this.SetIndicatorPositionAndScreenSize(targetPosition.Value, this.validPressScreenSize, this.validPressMinWorldSize);
 					this.lastTargetColor = (Color)this.puzzleLoader.GetCellBackgroundDefaultColor(targetCellRoot.Value)*colorConfig.ValidPressIndicatorColorMultiplier;
@@ -102,7 +102,7 @@ public class PressInputIndicator : MonoBehaviour
 		float minVisibleHalfWorldSize = Mathf.Min(this.cam.orthographicSize, CameraUtilities.GetHorizontalOrthographicSize(this.cam));
 		float minVisibleWorldSize = 2f*minVisibleHalfWorldSize;
 
-		float targetWorldSize = Mathf.Max(targetScreenSize*minVisibleWorldSize, minWorldSizeMultiplier*1f);
+		float targetWorldSize = Mathf.Max(targetScreenSize*minVisibleWorldSize, minWorldSizeMultiplier*VisualConstants.cellSize);
 
 		this.SetIndicatorWorldSize(targetWorldSize);
 	}

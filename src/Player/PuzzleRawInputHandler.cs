@@ -161,8 +161,8 @@ public class PuzzleRawInputHandler : MonoBehaviour
 		if( this.puzzle != null && ( EventSystem.current == null || !EventSystem.current.IsPointerOverGameObject(pointerID) ) )
 		{
 			Bounds bounds = this.puzzleLoader.CurrentPuzzleBounds;
-			int row = Mathf.FloorToInt((-pointerWorldPos.y + bounds.max.y)/1f);
-			int col = Mathf.FloorToInt((pointerWorldPos.x - bounds.min.x)/1f);
+			int row = Mathf.FloorToInt((-pointerWorldPos.y + bounds.max.y)/VisualConstants.cellSize);
+			int col = Mathf.FloorToInt((pointerWorldPos.x - bounds.min.x)/VisualConstants.cellSize);
 			if( this.puzzle.IsCellWithinBounds(row, col) && this.puzzle.IsPlayableCell(row, col) )
 			{
 				return new Coords(row, col);
@@ -175,7 +175,7 @@ public class PuzzleRawInputHandler : MonoBehaviour
 	private bool IsCellConnectedToRoot(Coords validCellCoords)
 	{
 		Coords cellRootCoords = this.solutionManager.GetCellStatus(validCellCoords).PotentialRootCoords;
-		return this.puzzle.Cell(cellRootCoords.row, cellRootCoords.col) == -1;
+		return this.puzzle.Cell(cellRootCoords.row, cellRootCoords.col) == Puzzle.root;
 	}
 
 	public Coords? PointerToCellCoords(int pointerID, Vector2 pointerScreenPos)
@@ -190,7 +190,7 @@ public class PuzzleRawInputHandler : MonoBehaviour
 		{
 			// Calculate the world position of a cell's center
 			Bounds puzzleBounds = this.puzzleLoader.CurrentPuzzleBounds;
-			return new Vector2((cellCoords.col + 0.5f)*1f + puzzleBounds.min.x, -(cellCoords.row + 0.5f)*1f + puzzleBounds.max.y);
+			return new Vector2((cellCoords.col + 0.5f)*VisualConstants.cellSize + puzzleBounds.min.x, -(cellCoords.row + 0.5f)*VisualConstants.cellSize + puzzleBounds.max.y);
 		}
 		else
 		{

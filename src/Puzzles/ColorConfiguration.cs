@@ -262,13 +262,13 @@ namespace Puzzles
             backgroundColor = editable.BG;
 			gameUiColor = editable.UI;
 			digitColor = editable.UI;
-			var uis = editable.Roots;
-			if (uis != null)
+			var roots = editable.Roots;
+			if (roots != null)
 			{
-				if (rootColors == null || rootColors.Length != uis.Count)
-					rootColors = new Color32[uis.Count];
-				for (int i = 0; i < uis.Count; i++)
-					rootColors[i] = uis[i];
+				if (rootColors == null || rootColors.Length != roots.Count)
+					rootColors = new Color32[roots.Count];
+				for (int i = 0; i < roots.Count; i++)
+					rootColors[i] = roots[i];
 			}
 			else
 				rootColors = null;

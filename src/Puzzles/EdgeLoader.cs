@@ -71,7 +71,7 @@ namespace Puzzles {
                 this.colorableEdges = new DynamicBorderEdge[2 * puzzle.Rows + 1, 2 * puzzle.Cols + 1];
                 for (int r = 0; r < puzzle.Rows + 1; ++r) {
                     for (int c = 0; c < puzzle.Cols + 1; ++c) {
-                        Vector3 p = new Vector3(c * 1, -r * 1, 2);
+                        Vector3 p = new Vector3(c * VisualConstants.cellSize, -r * VisualConstants.cellSize, VisualConstants.edgeDepth);
                         bool northWest = r > 0 && c > 0 && puzzle.IsPlayableCell(r - 1, c - 1);
                         bool northEast = r > 0 && c < puzzle.Cols && puzzle.IsPlayableCell(r - 1, c);
                         bool southWest = r < puzzle.Rows && c > 0 && puzzle.IsPlayableCell(r, c - 1);

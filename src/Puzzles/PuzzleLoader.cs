@@ -168,7 +168,7 @@ namespace Puzzles
                 // The size and centers of this bounds DEPENDS on the fixed height and width of the cells!!! Watch out for this if it changes!
                 // (0.06f is the width and height of the edges in their normal state).
                 CurrentPuzzleBounds = new Bounds(0.5f * new Vector2(width, -height), new Vector2(width, height));
-                CurrentPuzzleBoundsWithEdges = new Bounds(0.5f * new Vector2(width, -height), new Vector2(width + 0.06f, height + 0.06f));
+                CurrentPuzzleBoundsWithEdges = new Bounds(0.5f * new Vector2(width, -height), new Vector2(width + VisualConstants.edgeWidth, height + VisualConstants.edgeWidth));
 
                 // Configure material with the color for all roots and digits:
                 digitMaterial.color = ColorConfig.DigitColor;
@@ -195,7 +195,7 @@ namespace Puzzles
         {
             var combines = new List<CombineInstance>();
 
-            var scale = new Vector3(0.55f, 0.55f, 1);
+            var scale = new Vector3(VisualConstants.digitScale, VisualConstants.digitScale, 1);
             
             // Create digit meshes:
             for (int row = 0; row < puzzle.Rows; row++)
@@ -206,8 +206,8 @@ namespace Puzzles
                     {
                         int digit = puzzle.Cell(row, col);
                         
-                        var offset = new Vector3((col + 0.5f) * 1, (-row - 0.5f) * 1, 1);
-                        combines.Add(GeneralUtilities.MakeCombineInstance(digit == -1 ? rootMesh : digitMeshes[digit], Matrix4x4.TRS(offset, rotation, scale)));
+                        var offset = new Vector3((col + 0.5f) * VisualConstants.cellSize, (-row - 0.5f) * VisualConstants.cellSize, VisualConstants.cellDepth);
+                        combines.Add(GeneralUtilities.MakeCombineInstance(digit == Puzzle.root ? rootMesh : digitMeshes[digit], Matrix4x4.TRS(offset, rotation, scale)));
                     }
                 }
             }
@@ -235,8 +235,8 @@ namespace Puzzles
 
             for (int row = 0; row < puzzle.Rows; row++)
             {
-                float rowLowCord = -(row + 1) * 1;
-                float rowHighCord = -row * 1;
+                float rowLowCord = -(row + 1) * VisualConstants.cellSize;
+                float rowHighCord = -row * VisualConstants.cellSize;
 
                 for (int col = 0; col < puzzle.Cols; col++)
                 {
@@ -246,19 +246,19 @@ namespace Puzzles
                         int startVertexIndex = vertices.Count;
                         cellToBackgroundVertex[row, col] = startVertexIndex;
 
-                        if (puzzle.Cell(row, col) == -1)
+                        if (puzzle.Cell(row, col) == Puzzle.root)
                         {
                             allRoots.Add(new Coords(row, col));
                         }
 
-                        float colLowCoord = col * 1;
-                        float colHighCoord = (col + 1) * 1;
+                        float colLowCoord = col * VisualConstants.cellSize;
+                        float colHighCoord = (col + 1) * VisualConstants.cellSize;
 
                         // Z for the background-cell vertices is 3:
-                        vertices.Add(new Vector3(colLowCoord, rowLowCord, 3));
-                        vertices.Add(new Vector3(colHighCoord, rowHighCord, 3));
-                        vertices.Add(new Vector3(colHighCoord, rowLowCord, 3));
-                        vertices.Add(new Vector3(colLowCoord, rowHighCord, 3));
+                        vertices.Add(new Vector3(colLowCoord, rowLowCord, VisualConstants.cellBackgroundDepth));
+                        vertices.Add(new Vector3(colHighCoord, rowHighCord, VisualConstants.cellBackgroundDepth));
+                        vertices.Add(new Vector3(colHighCoord, rowLowCord, VisualConstants.cellBackgroundDepth));
+                        vertices.Add(new Vector3(colLowCoord, rowHighCord, VisualConstants.cellBackgroundDepth));
 
                         triangles.Add(startVertexIndex + 0);
                         triangles.Add(startVertexIndex + 1);

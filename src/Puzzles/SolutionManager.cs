@@ -73,7 +73,7 @@ namespace Puzzles
                         {
                             ++RegularCellsInCurrentPuzzle;
                         }
-                        else if (puzzle.Cell(row, col) == -1)
+                        else if (puzzle.Cell(row, col) == Puzzle.root)
                         {
                             roots.Add(new Coords(row, col));
                         }
@@ -230,7 +230,7 @@ namespace Puzzles
             actualStartCell = start;
             Coords root = cellStatus[start.row, start.col].PotentialRootCoords;
 
-            if (start == root && puzzle.Cell(start.row, start.col) != -1)
+            if (start == root && puzzle.Cell(start.row, start.col) != Puzzle.root)
             {
                 return false;
             }
@@ -296,7 +296,7 @@ namespace Puzzles
 
         private void NotifyAboutPotentialConnectedCellPressStartedAndUpdateMoves(bool previousSelectedCellExisted, Coords potentialRootOfNewSelectedCell)
         {
-            if (!previousSelectedCellExisted && puzzle.Cell(potentialRootOfNewSelectedCell.row, potentialRootOfNewSelectedCell.col) == -1)
+            if (!previousSelectedCellExisted && puzzle.Cell(potentialRootOfNewSelectedCell.row, potentialRootOfNewSelectedCell.col) == Puzzle.root)
             {
                 if (Moves < Int32.MaxValue)
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 
+using Puzzles;
 using Utilities;
 
 namespace Storage
@@ -17,7 +18,7 @@ namespace Storage
         [SerializeField] private float musicVolume = 1.0f;
         [SerializeField] private float effectsVolume = 1.0f;        
         [SerializeField] private bool autoMouseDrag = false;
-        [SerializeField] private float cameraMinSize = 5.0f;
+        [SerializeField] private float cameraMinSize = VisualConstants.cameraMinSizeDefaultValue;
         [SerializeField] private bool authenticatedToSocialOnce = false;
         [SerializeField] private int puzzleToPlayOnLaunch = 0;
         [SerializeField] private string puzzleToPlayAsString = string.Empty;
@@ -73,7 +74,7 @@ namespace Storage
             }
             set
             {
-                StorageUtilities.UpdateValue(ref data.cameraMinSize, Mathf.Clamp(value, 5.0f, 11.0f), ref isDirty);
+                StorageUtilities.UpdateValue(ref data.cameraMinSize, Mathf.Clamp(value, VisualConstants.cameraMinSizeMinValue, VisualConstants.cameraMinSizeMaxValue), ref isDirty);
             }
         }
 
@@ -125,7 +126,7 @@ namespace Storage
         {
             data.musicVolume = Mathf.Clamp(data.musicVolume, 0.0001f, 1.0f);
             data.effectsVolume = Mathf.Clamp(data.effectsVolume, 0.0001f, 1.0f);
-            data.cameraMinSize = Mathf.Clamp(data.cameraMinSize, 5.0f, 11.0f);
+            data.cameraMinSize = Mathf.Clamp(data.cameraMinSize, VisualConstants.cameraMinSizeMinValue, VisualConstants.cameraMinSizeMaxValue);
             data.puzzleToPlayOnLaunch = Mathf.Max(0, data.puzzleToPlayOnLaunch);
         }
 

@@ -33,7 +33,7 @@ namespace UI.Options
         {
 			base.OnPointerUp(eventData);
 
-			if (eventData != null && eventData.pointerId >= -1)
+			if (eventData != null && eventData.pointerId >= PointerInputModule.kMouseLeftId)
             {
 				HandleRelease();
 			}

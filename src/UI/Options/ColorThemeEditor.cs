@@ -111,7 +111,7 @@ namespace UI.Options
                     int editableRootColorsInPuzzle = 0;
                     foreach (int symbol in playManager.Puzzles.GetPuzzle(i).Data)
 					{
-                        if (symbol == -1) { ++editableRootColorsInPuzzle; }
+                        if (symbol == Puzzle.root) { ++editableRootColorsInPuzzle; }
 					}
                     maxEditableRootColors = Math.Max(maxEditableRootColors, editableRootColorsInPuzzle);
 				}

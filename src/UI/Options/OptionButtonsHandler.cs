@@ -368,7 +368,7 @@ namespace UI.Options
         /// <returns>The corresponding value that should be displayed as the maximum cell size in the options menu.</returns>
         private static int CameraMinSizeToMaximumCellSize(float cameraMinSize)
         {
-            return cellSizeLevels - Mathf.RoundToInt((cameraMinSize - 5f) / cameraSizeIncreasePerLevel);
+            return cellSizeLevels - Mathf.RoundToInt((cameraMinSize - VisualConstants.cameraMinSizeMinValue) / cameraSizeIncreasePerLevel);
         }
 
         /// <summary>Used to determine what camera size setting should be saved if a maximum cell size UI value is chosen.</summary>
@@ -376,7 +376,7 @@ namespace UI.Options
         /// <returns>The corresponding camera size.</returns>
         private static float MaximumCellSizeToCameraMinSize(int maximumCellSize)
         {
-            return 5f + (cellSizeLevels - maximumCellSize) * cameraSizeIncreasePerLevel;
+            return VisualConstants.cameraMinSizeMinValue + (cellSizeLevels - maximumCellSize) * cameraSizeIncreasePerLevel;
         }
 
         /// <summary>Used to determine what music or effects volume settings should be saved if a volume UI value is chosen. Inverse of <see cref = "RealVolumeToUIVolume" />.</summary>
